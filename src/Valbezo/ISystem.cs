@@ -1,0 +1,9 @@
+using System;
+
+namespace Valbezo
+{
+	public interface ISystem
+	{
+		void Initialize(Action callback);
+	}
+}
