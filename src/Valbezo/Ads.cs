@@ -123,6 +123,10 @@ namespace Valbezo
 
 			if (PlatformBridge.Instance.IsPluginEnabled("com.valbezo.fakeads"))
 			{
+				FakeAdsProvider l_fakeAds = new FakeAdsProvider();
+				_bannerProvider = l_fakeAds;
+				_interstitialProviders.Add(l_fakeAds);
+				_offerProviders.Add(l_fakeAds);
 			}
 
 			// should automatically cache Ad after display it?
@@ -248,8 +252,8 @@ namespace Valbezo
 
 		public void ShowInterstitial(string sLocation, System.Action<bool> onCompletionAction)
 		{
-			// The input lock and back handler are set before any check, so every path below must
-			// end in completionAction, which restores them.
+			// The input lock and back handler are set before any check, so every path below but
+			// the refusal of a second show ends in completionAction, which restores them.
 			NotificationsManager.InputDisabled = true;
 			KeyboardNavigation.backNavigationHandler = ManageBackNavigation;
 
@@ -280,9 +284,10 @@ namespace Valbezo
 				if (_isAlreadyShowingInterstitial)
 				{
 					ValbezoDebug.LogError("[Ads] We are already showing an interstistial provider! Skipping.");
-					if (completionAction != null)
+					// Refused past the wrapper: the ad on screen keeps the input lock and back handler.
+					if (onCompletionAction != null)
 					{
-						completionAction(false);
+						onCompletionAction(false);
 					}
 					return;
 				}
