@@ -960,6 +960,10 @@ namespace Valbezo
 
         private Analytics()
         {
+			if (PlatformBridge.Instance.IsPluginEnabled("com.valbezo.analytics"))
+			{
+				_driver = new AnalyticsDriver();
+			}
 			if (_driver != null)
 			{
 				bool isUnderAgeCriteria = !LegalTermsSystem.Instance.AgeCriteriaMet;

@@ -21,6 +21,10 @@ namespace Valbezo
 
 		public FabZat()
 		{
+			if (PlatformBridge.Instance.IsPluginEnabled("com.valbezo.fabzat"))
+			{
+				_driver = new FabZatDriver();
+			}
 		}
 
 		private void InternalInitialization()

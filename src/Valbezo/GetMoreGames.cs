@@ -34,8 +34,16 @@ namespace Valbezo
 		public bool DisplayGMG()
 		{
 			bool managerFoundAndDisplayed = false;
+			if (IsEnabled())
+			{
+				if (OnGetMoreGamesClicked != null)
+				{
+					OnGetMoreGamesClicked();
+				}
+				managerFoundAndDisplayed = new GetMoreGamesManager().Display();
+			}
 
-			// Always returns false, whatever the plugin setting.
+			// False when the plugin is off or no game was displayed.
 			return managerFoundAndDisplayed;
 		}
 	}
