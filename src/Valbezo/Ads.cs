@@ -691,6 +691,8 @@ namespace Valbezo
 				
 				if (found == true)
 				{
+					// Kept for the auto-cache below: the loop advances the index before the ad closes.
+					int l_shownIndice = _currentShowInterstitialIndice;
 					_interstitialProviders[_currentShowInterstitialIndice].ShowInterstitial(sLocation, delegate(bool result)
 					{
 						// The caller is told before the auto-cache request starts.
@@ -701,7 +703,7 @@ namespace Valbezo
 						if (result == true && _bAutoCache == true)
 						{
 							ValbezoDebug.Log("[Ads] ShowInterstitial - auto caching for next time");
-							_interstitialProviders[_currentShowInterstitialIndice].CacheInterstitial(sLocation, delegate(System.Boolean res){});
+							_interstitialProviders[l_shownIndice].CacheInterstitial(sLocation, delegate(System.Boolean res){});
 						}
 						return;
 					});
