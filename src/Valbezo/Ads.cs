@@ -423,10 +423,10 @@ namespace Valbezo
 				}
 
 				_isAlreadyShowingOffer = true;
-				// Both stay 0 unless set below. Second stays 0 when no fallback is wanted, and a
-				// type not listed leaves first at 0 as well.
-				ERewardedAdsType first = 0;
-				ERewardedAdsType second = 0;
+				// Both stay NONE unless set below. Second stays NONE when no fallback is wanted, and a
+				// type not listed leaves first at NONE as well.
+				ERewardedAdsType first = ERewardedAdsType.E_REWARDED_ADS_TYPE_NONE;
+				ERewardedAdsType second = ERewardedAdsType.E_REWARDED_ADS_TYPE_NONE;
 				
 				switch(type)
 				{
