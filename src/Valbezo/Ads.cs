@@ -755,9 +755,9 @@ namespace Valbezo
 				found = false;
 				// A type with no bits set matches no provider, so the loop goes round once and
 				// ends false.
-				bool lvideo = ((_offerProviders[_currentShowOfferIndice].GetFeatures() & type) != 0);
-				//if lvideo is set then we should search the offer provider with the good type					
-				if (lvideo == true && _offerProviders[_currentShowOfferIndice].IsOfferAvailable() == true)
+				bool hasFeature = ((_offerProviders[_currentShowOfferIndice].GetFeatures() & type) != 0);
+				//if hasFeature is set then we should search the offer provider with the good type					
+				if (hasFeature == true && _offerProviders[_currentShowOfferIndice].IsOfferAvailable() == true)
 				{
 					found = true;
 					ShowRewardDelegate show = null;
@@ -814,9 +814,9 @@ namespace Valbezo
 			_currentCacheOfferIndice = (++_currentCacheOfferIndice) % _offerProviders.Count;
 			// Providers lacking the feature are skipped without waiting. Reaching the start index
 			// without a success ends the pass with false.
-			bool lvideo = ((_offerProviders[_currentCacheOfferIndice].GetFeatures() & type) != 0);
-			//if lvideo is set then we should search the offer provider with the good type					
-			if (lvideo == true)
+			bool hasFeature = ((_offerProviders[_currentCacheOfferIndice].GetFeatures() & type) != 0);
+			//if hasFeature is set then we should search the offer provider with the good type					
+			if (hasFeature == true)
 			{
 				// launch the cache
 				ValbezoDebug.Log("[Ads] Trying to cache provider " + _offerProviders[_currentCacheOfferIndice].ToString() + "(" + _currentCacheOfferIndice +")");
@@ -865,9 +865,9 @@ namespace Valbezo
 			// The pass ends when the index wraps to 0, not at a stored start. With 3 providers
 			// from 0 it checks 1, 2, then 0, and the next call starts at 1 again.
 			_currentCheckCoinsIndice = (++_currentCheckCoinsIndice) % _offerProviders.Count;
-			bool lvideo = ((_offerProviders[_currentCheckCoinsIndice].GetFeatures() & type) != 0);
-			//if lvideo is set then we should search the offer provider with the good type					
-			if (lvideo == true)
+			bool hasFeature = ((_offerProviders[_currentCheckCoinsIndice].GetFeatures() & type) != 0);
+			//if hasFeature is set then we should search the offer provider with the good type					
+			if (hasFeature == true)
 			{
 				// launch the cache
 				_offerProviders[_currentCheckCoinsIndice].CheckOfferwallCoins(delegate(OfferData result) 
