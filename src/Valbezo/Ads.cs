@@ -1004,9 +1004,8 @@ namespace Valbezo
 
         public void LogEvent(string sEventName, Dictionary<string, string> oDict)
         {
-			bool enableIE = _enableInternalAnalytics;
 			string key = sEventName;
-			if (enableIE)
+			if (_enableInternalAnalytics)
 			{
 				// oDict is enumerated here when internal analytics is on, so it must not be null
 				// then. Example key: "levelEnd, score=10, time=42".
@@ -1019,7 +1018,7 @@ namespace Valbezo
             {
                 _driver.LogEvent(sEventName, oDict);
             }
-			if (enableIE)
+			if (_enableInternalAnalytics)
 			{
 				// Events are kept in memory in call order; nothing here removes them.
 				_internalEvents.Add(new KeyValuePair<string, string>(sEventName, key));
