@@ -19,7 +19,7 @@ namespace Valbezo.Tests
 			lines.AddRange(settings);
 			Config.Write(lines.ToArray());
 			LegalTermsSystem.Instance.AgeCriteriaMet = true;
-			File.Delete(Path.Combine(Path.GetDirectoryName(typeof(Ads).Assembly.Location), "UserSettings.txt"));
+			File.Delete(Config.PathBesideLibrary("UserSettings.txt"));
 		}
 
 		static Ads Start(params string[] settings)

@@ -14,7 +14,12 @@ namespace Valbezo.Tests
 		/// </summary>
 		public static void Write(params string[] lines)
 		{
-			File.WriteAllLines(Path.Combine(Path.GetDirectoryName(typeof(Ads).Assembly.Location), "BuildConfig.txt"), lines);
+			File.WriteAllLines(PathBesideLibrary("BuildConfig.txt"), lines);
+		}
+
+		public static string PathBesideLibrary(string fileName)
+		{
+			return Path.Combine(Path.GetDirectoryName(typeof(Ads).Assembly.Location), fileName);
 		}
 	}
 }
